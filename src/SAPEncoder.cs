@@ -1,0 +1,93 @@
+using System;
+
+namespace SAP.I18N.Rscp4n
+{
+	public class SAPEncoder : IDisposable
+	{
+		private ConvertCToX converter;
+
+		private void DisposeConverter()
+		{
+			IDisposable disposable = this.converter;
+			if (disposable != null)
+			{
+				disposable.Dispose();
+			}
+		}
+
+		public SAPEncoder(int toCP, bool ignoreErr)
+		{
+			this.converter = ConvertCToXFactory.createConvertCToX(toCP, ignoreErr);
+		}
+
+		public byte[] GetBytes(char[] chars, int charIndex, int charCount)
+		{
+			int num = 0;
+			if (chars.Length > 0)
+			{
+				// The end argument is charIndex + charCount, an exclusive end index; the buffer is
+				// sized from that computed length.
+				num = this.converter.outLength(chars, charIndex, charIndex + charCount);
+			}
+			byte[] array = new byte[num];
+			this.GetBytes(chars, charIndex, charCount, array, 0);
+			return array;
+		}
+
+		public byte[] GetBytes(char[] chars)
+		{
+			int length = chars.Length;
+			int num = 0;
+			if (length > 0)
+			{
+				num = this.converter.outLength(chars, 0, length);
+			}
+			byte[] array = new byte[num];
+			this.GetBytes(chars, 0, length, array, 0);
+			return array;
+		}
+
+		public int GetBytes(char[] chars, int charIndex, int charCount, byte[] bytes, int byteIndex)
+		{
+			int result = 0;
+			// Empty input or an empty output array returns 0 without converting; because an empty
+			// input gives a zero-length buffer, both checks agree.
+			if (chars.Length > 0)
+			{
+				int num = bytes.Length;
+				if (num > 0)
+				{
+					// The output limit is the full array length, not the space remaining after
+					// byteIndex.
+					result = this.converter.ConvertArr(chars, charIndex, charIndex + charCount, bytes, byteIndex, num);
+				}
+			}
+			return result;
+		}
+
+		public int GetByteCount(char[] chars, int index, int count)
+		{
+			int result = 0;
+			// Empty input returns 0; a null array throws on the Length check.
+			if (chars.Length > 0)
+			{
+				result = this.converter.outLength(chars, index, index + count);
+			}
+			return result;
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				this.DisposeConverter();
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}
