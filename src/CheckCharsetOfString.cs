@@ -99,6 +99,35 @@ namespace SAP.I18N.Rscp4n
             }
         }
         /// <summary>
+        /// Checks whether the string fits the filter code page of the language; where it does not
+        /// and the language has a transliteration page, the result proposes a string that fits.
+        /// </summary>
+        internal CheckInfo check(string s)
+        {
+            if (m_langFilter == null)
+                return new CheckInfo("No charset filter for language " + m_lang);
+            char[] acIn = s.ToCharArray();
+            try
+            {
+                byte[] abOut = new byte[m_filterCnv.outLength(acIn, 0, acIn.Length)];
+                m_filterCnv.ConvertArr(acIn, 0, acIn.Length, abOut, 0, abOut.Length);
+                return CheckInfo.SUCCESS;
+            }
+            catch (ConvertCCCException e)
+            {
+                string proposal = "";
+                if (m_translitCnv != null)
+                {
+                    byte[] abTranslit = new byte[m_translitCnv.outLength(acIn, 0, acIn.Length)];
+                    m_translitCnv.ConvertArr(acIn, 0, acIn.Length, abTranslit, 0, abTranslit.Length);
+                    char[] acBack = new char[m_translitbackCnv.outLength(abTranslit, 0, abTranslit.Length)];
+                    m_translitbackCnv.ConvertArr(abTranslit, 0, abTranslit.Length, acBack, 0, acBack.Length);
+                    proposal = new string(acBack);
+                }
+                return new CheckInfo(false, e, proposal);
+            }
+        }
+        /// <summary>
         /// Case-insensitive exact match on the language code; the first match wins and null is
         /// returned when none matches.
         /// </summary>

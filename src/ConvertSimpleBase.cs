@@ -104,4 +104,74 @@ namespace SAP.I18N.Rscp4n
             return ConvertCCCErrInfo.initText(sText1, sInCpDisplay, sOutCpDisplay, sText2);
         }
     }
+
+    /// <summary>
+    /// The native conversion object; opaque, handled only through its pointer
+    /// </summary>
+    public struct rscpCObj_t
+    {
+    }
+
+    /// <summary>
+    /// The native shortcut type of a conversion object
+    /// </summary>
+    internal enum rscpShortCutType_t
+    {
+        RSCP_NO_SHORT_CNV = 0,
+        RSCP_SB2UC = 1,
+        RSCP_DB2UC = 2,
+        RSCP_UC2SB = 3,
+        RSCP_UC2DB = 4
+    }
+
+    /// <summary>
+    /// The native code page library and the opening of its conversion object
+    /// </summary>
+    public partial class ConvertSimpleBase
+    {
+        [DllImport("rscp4n")]
+        internal static extern unsafe int rscpCOpenConvObj(int fromCp, int toCp, bool bIgnoreErr, rscpCObj_t** ppConvObj);
+        [DllImport("rscp4n")]
+        internal static extern unsafe rscpShortCutType_t rscpCGetShortCutType(rscpCObj_t* pConvObj);
+        /// <summary>
+        /// Converts nInLen bytes into at most nOutLen bytes; with nOutLen below 0 it only counts.
+        /// </summary>
+        [DllImport("rscp4n")]
+        internal static extern unsafe int rscpCConvert(rscpCObj_t* pConvObj, byte* pIn, int nInLen, byte* pOut, int nOutLen, int* pnInDone, int* pnOutDone);
+        [DllImport("rscp4n")]
+        internal static extern unsafe int rscpCGetSingleByte2UnicodeTab(rscpCObj_t* pConvObj, char* acTab);
+        [DllImport("rscp4n")]
+        internal static extern unsafe int rscpCGetUnicode2SingleByteTab(rscpCObj_t* pConvObj, byte* pnUc2SbTabBuf, int* pUc2SbTabUsed);
+        [DllImport("rscp4n")]
+        internal static extern unsafe int rscpCGetUnicode2DoubleByteTab(rscpCObj_t* pConvObj, ushort* pnUc2ValueTab, ushort* pUc2DbTabBuf, int* pnUc2DbTabUsed);
+        [DllImport("rscp4n")]
+        internal static extern unsafe int rscpCGetDoubleByte2UnicodeTab(rscpCObj_t* pConvObj, byte* abLeadByte2LengthTab, char* acLeadByte2ValueTab, int* anDb2UcTab, char* acBrokenDb2UcTab);
+
+        /// <summary>
+        /// Constructor: opens the native conversion object
+        /// </summary>
+        /// <param name="fromCp">codepage to convert from</param>
+        /// <param name="toCp">codepage to convert into</param>
+        /// <param name="bIgnoreErr">Shall the conversion ignore or abort conversion errors</param>
+        /// <param name="bFailOnErr">Shall initialization fail with exception in error case, else the converter stays without an object.</param>
+        /// <exception cref="ConvertCCCException"> thrown if the object can't be opened and bFailOnErr is set</exception>
+        internal unsafe ConvertSimpleBase(int fromCp, int toCp, bool bIgnoreErr, bool bFailOnErr)
+        {
+            m_fromCp = fromCp;
+            m_toCp = toCp;
+            m_bIgnoreErr = bIgnoreErr;
+            rscpCObj_t* pConvObj;
+            int nRet = rscpCOpenConvObj(fromCp, toCp, bIgnoreErr, &pConvObj);
+            if (nRet == 0)
+            {
+                m_pConvObj = pConvObj;
+                m_bCnvObjInit = true;
+            }
+            else if (bFailOnErr)
+            {
+                string sAction = " Failed to open the conversion object. Error code: " + nRet;
+                throw new ConvertCCCException("ConvertSimpleBase::ConvertSimpleBase", Convert.ToString(fromCp), Convert.ToString(toCp), nRet, sAction);
+            }
+        }
+    }
 }

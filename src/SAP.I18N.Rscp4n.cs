@@ -296,6 +296,30 @@ namespace SAP.I18N.Rscp4n
 			return new ConvertCCCDataException(init(sAction, sFailedAtText, acInCp, acOutCp, nRet, sInData, sOutData, nInDone), nRet, nInDone);
 		}
 		/// <summary>
+		/// Creates the exception text of a conversion into Unicode
+		/// </summary>
+		/// <param name="sAction">converter name</param>
+		/// <param name="acInCp">input codepage</param>
+		/// <param name="acOutCp">output codepage</param>
+		/// <param name="nRet">4n error code</param>
+		/// <param name="abInData">input data</param>
+		/// <param name="acOutData">output data</param>
+		/// <param name="nInDone">number of processed input bytes</param>
+		/// <returns>The newly created conversion exception</returns>
+		public static ConvertCCCDataException createErrorXToC(string sAction, string acInCp, string acOutCp, int nRet, byte[] abInData, char[] acOutData, int nInDone)
+		{
+			string sFailedAtText = "byte ";
+			// nInDone is clamped to the last valid index, as in createErrorCToX.
+			while (nInDone >= abInData.Length)
+			{
+				nInDone--;
+			}
+			sFailedAtText += abInData[nInDone];
+			string sInData = StrUtil.buildByteString(abInData, 0);
+			string sOutData = new string(acOutData);
+			return new ConvertCCCDataException(init(sAction, sFailedAtText, acInCp, acOutCp, nRet, sInData, sOutData, nInDone), nRet, nInDone);
+		}
+		/// <summary>
 		/// Initializes the exception text that is made up of several words
 		/// </summary>
 		/// <param name="sAction">converter name</param>
@@ -365,6 +389,53 @@ namespace SAP.I18N.Rscp4n
 		}
 		private void Cleanup()
 		{
+		}
+		/// <summary>
+		/// Converts through the native conversion object; with nOutLen below 0 it only counts.
+		/// </summary>
+		/// <returns>The number of bytes written or counted</returns>
+		/// <exception cref="ConvertCCCDataException"> thrown on error</exception>
+		private unsafe int convertNative(char[] acIn, int nInBeginIndex, int nInEndIndex, byte[] abOut, int nOutBeginIndex, int nOutLen)
+		{
+			int nRet, nInDone, nOutDone;
+			fixed (char* pIn = acIn)
+			fixed (byte* pOut = abOut)
+			{
+				nRet = rscpCConvert(m_pConvObj, (byte*)(pIn + nInBeginIndex), (nInEndIndex - nInBeginIndex) * 2, pOut + nOutBeginIndex, nOutLen, &nInDone, &nOutDone);
+			}
+			GC.KeepAlive(this);
+			if (nRet != 0)
+			{
+				// The native library counts input bytes, two for each character.
+				throw ConvertCCCDataException.createErrorCToX("ConvertCToX", Convert.ToString(getFromCp()), Convert.ToString(getToCp()), nRet, acIn, abOut, nInBeginIndex + nInDone / 2);
+			}
+			return nOutDone;
+		}
+		/// <summary>
+		/// Calculate the out length
+		/// </summary>
+		/// <param name="acIn">String in</param>
+		/// <param name="nInBeginIndex">The string start positon</param>
+		/// <param name="nInEndIndex">The string end position</param>
+		/// <returns>The length</returns>
+		internal virtual int outLength(char[] acIn, int nInBeginIndex, int nInEndIndex)
+		{
+			return convertNative(acIn, nInBeginIndex, nInEndIndex, null, 0, -1);
+		}
+		/// <summary>
+		/// Converts from unicode
+		/// </summary>
+		/// <param name="acIn">The input data</param>
+		/// <param name="nInBeginIndex">The input start position</param>
+		/// <param name="nInEndIndex">The input end position</param>
+		/// <param name="abOut">The output data</param>
+		/// <param name="nOutBeginIndex">The output start position</param>
+		/// <param name="nOutEndIndex">The output end position</param>
+		/// <returns>The number of bytes written</returns>
+		/// <exception cref="ConvertCCCDataException"> thrown on error</exception>
+		internal virtual int ConvertArr(char[] acIn, int nInBeginIndex, int nInEndIndex, byte[] abOut, int nOutBeginIndex, int nOutEndIndex)
+		{
+			return convertNative(acIn, nInBeginIndex, nInEndIndex, abOut, nOutBeginIndex, nOutEndIndex - nOutBeginIndex);
 		}
 
 		/// <summary>
@@ -439,6 +510,53 @@ namespace SAP.I18N.Rscp4n
 		{
 		}
 		/// <summary>
+		/// Converts through the native conversion object; with nOutLen below 0 it only counts.
+		/// </summary>
+		/// <returns>The number of characters written or counted</returns>
+		/// <exception cref="ConvertCCCDataException"> thrown on error</exception>
+		private unsafe int convertNative(byte[] abIn, int nInBeginIndex, int nInEndIndex, char[] acOut, int nOutBeginIndex, int nOutLen)
+		{
+			int nRet, nInDone, nOutDone;
+			fixed (byte* pIn = abIn)
+			fixed (char* pOut = acOut)
+			{
+				nRet = rscpCConvert(m_pConvObj, pIn + nInBeginIndex, nInEndIndex - nInBeginIndex, (byte*)(pOut + nOutBeginIndex), nOutLen * 2, &nInDone, &nOutDone);
+			}
+			GC.KeepAlive(this);
+			if (nRet != 0)
+			{
+				throw ConvertCCCDataException.createErrorXToC("ConvertXToC", Convert.ToString(getFromCp()), Convert.ToString(getToCp()), nRet, abIn, acOut, nInBeginIndex + nInDone);
+			}
+			// The native library counts output bytes, two for each character.
+			return nOutDone / 2;
+		}
+		/// <summary>
+		/// Calculate the out length
+		/// </summary>
+		/// <param name="abIn">The input data</param>
+		/// <param name="nInBeginIndex">The input start position</param>
+		/// <param name="nInEndIndex">The input end position</param>
+		/// <returns>The length</returns>
+		internal virtual int outLength(byte[] abIn, int nInBeginIndex, int nInEndIndex)
+		{
+			return convertNative(abIn, nInBeginIndex, nInEndIndex, null, 0, -1);
+		}
+		/// <summary>
+		/// Converts into unicode
+		/// </summary>
+		/// <param name="abIn">The input data</param>
+		/// <param name="nInBeginIndex">The input start position</param>
+		/// <param name="nInEndIndex">The input end position</param>
+		/// <param name="acOut">The output data</param>
+		/// <param name="nOutBeginIndex">The output start position</param>
+		/// <param name="nOutEndIndex">The output end position</param>
+		/// <returns>The number of characters written</returns>
+		/// <exception cref="ConvertCCCDataException"> thrown on error</exception>
+		internal virtual int ConvertArr(byte[] abIn, int nInBeginIndex, int nInEndIndex, char[] acOut, int nOutBeginIndex, int nOutEndIndex)
+		{
+			return convertNative(abIn, nInBeginIndex, nInEndIndex, acOut, nOutBeginIndex, nOutEndIndex - nOutBeginIndex);
+		}
+		/// <summary>
 		/// For internal use only!!!
 		/// </summary>
 		/// <param name="acTab">output table</param>
@@ -448,6 +566,24 @@ namespace SAP.I18N.Rscp4n
 		{
 			int ret;
 			ret = rscpCGetSingleByte2UnicodeTab(m_pConvObj, acTab);
+
+			checkShortcutLoaded(ret);
+			GC.KeepAlive(this);
+			return ret;
+		}
+		/// <summary>
+		/// For internal use only!!!
+		/// </summary>
+		/// <param name="abLeadByte2LengthTab">output table: length of the sequence of each lead byte</param>
+		/// <param name="acLeadByte2ValueTab">output table: character of each lead byte of length 1</param>
+		/// <param name="anDb2UcTab">output table: code point of each two-byte sequence</param>
+		/// <param name="acBrokenDb2UcTab">output table: character of each lead byte's broken sequence</param>
+		/// <returns>The 4n error code</returns>
+		/// <exception cref="ConvertCCCException"> thrown on error</exception>
+		internal unsafe int GetDb2UcTab(byte* abLeadByte2LengthTab, char* acLeadByte2ValueTab, int* anDb2UcTab, char* acBrokenDb2UcTab)
+		{
+			int ret;
+			ret = rscpCGetDoubleByte2UnicodeTab(m_pConvObj, abLeadByte2LengthTab, acLeadByte2ValueTab, anDb2UcTab, acBrokenDb2UcTab);
 
 			checkShortcutLoaded(ret);
 			GC.KeepAlive(this);
@@ -1014,6 +1150,73 @@ namespace SAP.I18N.Rscp4n
 				}
 			}
 		}
+		/// <summary>
+		/// Looks up the sequence at nIndex in the tables. A lead byte of length 2 takes the next
+		/// byte; cut off by the input end, it gives the lead byte's broken character.
+		/// </summary>
+		/// <param name="nLen">output: the number of input bytes of the sequence</param>
+		/// <returns>The code point</returns>
+		private int lookUp(byte[] abIn, int nIndex, int nInEndIndex, out int nLen)
+		{
+			byte lead = abIn[nIndex];
+			nLen = 1;
+			if (m_abLeadByte2LengthTab[lead] != 2)
+			{
+				return m_acLeadByte2ValueTab[lead];
+			}
+			if (nIndex + 1 >= nInEndIndex)
+			{
+				return m_acBrokenDb2UcTab[lead];
+			}
+			nLen = 2;
+			return m_anDb2UcTab[lead << 8 | abIn[nIndex + 1]];
+		}
+		/// <summary>
+		/// Counts exactly what ConvertArr writes: a character for each sequence, a surrogate pair
+		/// for a code point past 0xFFFF.
+		/// </summary>
+		internal override int outLength(byte[] abIn, int nInBeginIndex, int nInEndIndex)
+		{
+			int nOut = 0;
+			int nLen;
+			for (int i = nInBeginIndex; i < nInEndIndex; i += nLen)
+			{
+				nOut += lookUp(abIn, i, nInEndIndex, out nLen) > 0xFFFF ? 2 : 1;
+			}
+			return nOut;
+		}
+
+		internal override int ConvertArr(byte[] abIn, int nInBeginIndex, int nInEndIndex, char[] acOut, int nOutBeginIndex, int nOutEndIndex)
+		{
+			int jOut = nOutBeginIndex;
+			int nLen;
+			for (int i = nInBeginIndex; i < nInEndIndex; i += nLen)
+			{
+				int cp = lookUp(abIn, i, nInEndIndex, out nLen);
+				int nChars = cp > 0xFFFF ? 2 : 1;
+				// Code 32: the output is too small, and what came before i is already written.
+				// Code 2048: a REPL_CHAR from the tables for an input byte that wasn't that
+				// character.
+				int nRet = jOut + nChars > nOutEndIndex ? 32 : (cp == REPL_CHAR && abIn[i] != REPL_CHAR && !m_bIgnoreErr ? 2048 : 0);
+				if (nRet != 0)
+				{
+					string from = Convert.ToString(getFromCp());
+					string to = Convert.ToString(getToCp());
+					throw ConvertCCCDataException.createErrorXToC("ConvertDb2Uc", from, to, nRet, abIn, acOut, i);
+				}
+				if (nChars == 2)
+				{
+					cp -= 0x10000;
+					acOut[jOut++] = (char)(0xD800 | (cp >> 10));
+					acOut[jOut++] = (char)(0xDC00 | (cp & 0x3FF));
+				}
+				else
+				{
+					acOut[jOut++] = (char) cp;
+				}
+			}
+			return jOut - nOutBeginIndex;
+		}
 	}
 
 	/// <summary>
@@ -1033,6 +1236,14 @@ namespace SAP.I18N.Rscp4n
 		/// Indicates whether attempt has already been made to load the conversion table
 		/// </summary>
 		private bool m_bTabLoadTried;
+		/// <summary>
+		/// The native shortcut types of conversions from unicode into single and double byte
+		/// </summary>
+		internal enum ShortcutType
+		{
+			sctfromSBCs = rscpShortCutType_t.RSCP_UC2SB,
+			sctfromDBCs = rscpShortCutType_t.RSCP_UC2DB
+		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal abstract bool loadTab();
 
@@ -1082,6 +1293,32 @@ namespace SAP.I18N.Rscp4n
 		private void Cleanup()
 		{
 		}
+		/// <summary>
+		/// Loads the table from the native library, once; of the table only the used part is kept.
+		/// </summary>
+		/// <returns>false if the table could not be loaded</returns>
+		[return: MarshalAs(UnmanagedType.U1)]
+		internal override unsafe bool loadTab()
+		{
+			setTabLoadTried(true);
+			byte[] abUc2SbTab = new byte[0x10000];
+			int nUsed;
+			try
+			{
+				fixed (byte* pTab = abUc2SbTab)
+				{
+					new ConvertCToX(getCodepage(), ConvertSimpleBase.CNV_ERR_IGNORE).GetUc2SbTab(pTab, &nUsed);
+				}
+			}
+			catch (ConvertCCCException)
+			{
+				return false;
+			}
+			Array.Resize(ref abUc2SbTab, nUsed);
+			m_abUc2SbTab = abUc2SbTab;
+			setTabLoaded(true);
+			return true;
+		}
 		internal override ConvertSimpleBase createConverter([MarshalAs(UnmanagedType.U1)] bool bIgnoreErr)
 		{
 			// Returns null when the table is not loaded. The converter shares the array rather
@@ -1118,6 +1355,36 @@ namespace SAP.I18N.Rscp4n
 		private void Cleanup()
 		{
 			this.m_anUc2DbTab = null;
+		}
+		/// <summary>
+		/// Loads the tables from the native library, once: the value table for every code unit,
+		/// and the used part of the table of blocks for surrogate pairs.
+		/// </summary>
+		/// <returns>false if the tables could not be loaded</returns>
+		[return: MarshalAs(UnmanagedType.U1)]
+		internal override unsafe bool loadTab()
+		{
+			setTabLoadTried(true);
+			char[] anUc2ValueTab = new char[0x10000];
+			// One block of 1024 for each high surrogate at the most
+			char[] anUc2DbTab = new char[0x100000];
+			int nUsed;
+			try
+			{
+				fixed (char* pValueTab = anUc2ValueTab, pDbTab = anUc2DbTab)
+				{
+					new ConvertCToX(getCodepage(), ConvertSimpleBase.CNV_ERR_IGNORE).GetUc2DbTab((ushort*) pValueTab, (ushort*) pDbTab, &nUsed);
+				}
+			}
+			catch (ConvertCCCException)
+			{
+				return false;
+			}
+			Array.Resize(ref anUc2DbTab, nUsed);
+			m_anUc2ValueTab = anUc2ValueTab;
+			m_anUc2DbTab = anUc2DbTab;
+			setTabLoaded(true);
+			return true;
 		}
 		internal override ConvertSimpleBase createConverter([MarshalAs(UnmanagedType.U1)] bool bIgnoreErr)
 		{
@@ -1160,6 +1427,30 @@ namespace SAP.I18N.Rscp4n
 			{
 				m_acSb2UcTab = null;
 			}
+		}
+		/// <summary>
+		/// Loads the table of the 256 byte values from the native library, once.
+		/// </summary>
+		/// <returns>false if the table could not be loaded</returns>
+		[return: MarshalAs(UnmanagedType.U1)]
+		internal override unsafe bool loadTab()
+		{
+			setTabLoadTried(true);
+			char[] acSb2UcTab = new char[256];
+			try
+			{
+				fixed (char* pTab = acSb2UcTab)
+				{
+					new ConvertXToC(getCodepage(), ConvertSimpleBase.CNV_ERR_IGNORE).GetSb2UcTab(pTab);
+				}
+			}
+			catch (ConvertCCCException)
+			{
+				return false;
+			}
+			m_acSb2UcTab = acSb2UcTab;
+			setTabLoaded(true);
+			return true;
 		}
 		internal override ConvertSimpleBase createConverter([MarshalAs(UnmanagedType.U1)] bool bIgnoreErr)
 		{
@@ -1216,6 +1507,36 @@ namespace SAP.I18N.Rscp4n
 				m_pnDb2UcTab = null;
 			}
 			GC.KeepAlive(this);
+		}
+		/// <summary>
+		/// Loads the tables from the native library, once; the two-byte table goes into the
+		/// memory the constructor allocated.
+		/// </summary>
+		/// <returns>false if the tables could not be loaded</returns>
+		[return: MarshalAs(UnmanagedType.U1)]
+		internal override bool loadTab()
+		{
+			setTabLoadTried(true);
+			byte[] abLeadByte2LengthTab = new byte[256];
+			char[] acLeadByte2ValueTab = new char[256];
+			char[] acBrokenDb2UcTab = new char[256];
+			try
+			{
+				fixed (byte* pLengthTab = abLeadByte2LengthTab)
+				fixed (char* pValueTab = acLeadByte2ValueTab, pBrokenTab = acBrokenDb2UcTab)
+				{
+					new ConvertXToC(getCodepage(), ConvertSimpleBase.CNV_ERR_IGNORE).GetDb2UcTab(pLengthTab, pValueTab, m_pnDb2UcTab, pBrokenTab);
+				}
+			}
+			catch (ConvertCCCException)
+			{
+				return false;
+			}
+			m_abLeadByte2LengthTab = abLeadByte2LengthTab;
+			m_acLeadByte2ValueTab = acLeadByte2ValueTab;
+			m_acBrokenDb2UcTab = acBrokenDb2UcTab;
+			setTabLoaded(true);
+			return true;
 		}
 		internal override ConvertSimpleBase createConverter([MarshalAs(UnmanagedType.U1)] bool bIgnoreErr)
 		{

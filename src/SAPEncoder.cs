@@ -65,6 +65,18 @@ namespace SAP.I18N.Rscp4n
 			return result;
 		}
 
+		/// <summary>
+		/// The pointer form, which the span overloads of Encoding reach: converts through the same
+		/// converter into the byte buffer and returns the bytes written.
+		/// </summary>
+		public unsafe int GetBytes(char* chars, int charCount, byte* bytes, int byteCount)
+		{
+			byte[] array = new byte[byteCount];
+			int result = this.GetBytes(new ReadOnlySpan<char>(chars, charCount).ToArray(), 0, charCount, array, 0);
+			new ReadOnlySpan<byte>(array, 0, result).CopyTo(new Span<byte>(bytes, byteCount));
+			return result;
+		}
+
 		public int GetByteCount(char[] chars, int index, int count)
 		{
 			int result = 0;
