@@ -48,18 +48,18 @@ namespace SAP.I18N.Rscp4n
             {
                 throw ConvertCCCDataException.createErrorXToC(
                     "ConvertLE2Uc", System.Convert.ToString(getFromCp()),
-                        System.Convert.ToString(getToCp()), 512, abIn, acOut, nCopy);
+                        System.Convert.ToString(getToCp()), 512, abIn, acOut, nInBeginIndex + nCopy);
             }
             else
             {
                 // Input did not fit the output. This is raised even when errors are ignored, and
-                // nCopy, the bytes done, goes into the error.
+                // the first byte not done goes into the error.
                 if (nInEven > nCopy)
                 {
                     throw ConvertCCCDataException.createErrorXToC(
                         "ConvertLE2Uc", System.Convert.ToString(getFromCp()),
                             System.Convert.ToString(getToCp()), 32, abIn, acOut,
-                            nCopy);
+                            nInBeginIndex + nCopy);
                 }
             }
             return nCopy / 2;

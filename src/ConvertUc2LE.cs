@@ -53,8 +53,8 @@ namespace SAP.I18N.Rscp4n
                 nSrc++;
                 nOutBeginIndex += 2;
             }
-            // Output too small: the chars that fit are already written, and error 32 reports how
-            // many were done.
+            // Output too small: the chars that fit are already written, and error 32 reports the
+            // first char not done.
             if (nInLen > nInDone)
             {
                 String _init_sAction = "ConvertUc2LE";
@@ -62,7 +62,7 @@ namespace SAP.I18N.Rscp4n
                 String sOutCp = Convert.ToString(getToCp());
                 throw ConvertCCCDataException.createErrorCToX(_init_sAction, sInCp, sOutCp,     //throws
                                              32,
-                                             acIn, abOut, nInDone);
+                                             acIn, abOut, nInBeginIndex + nInDone);
             }
             // Bytes written, always even.
             return nInDone * 2;

@@ -257,7 +257,7 @@ namespace SAP.I18N.Rscp4n
                         }
                     }
                     // The '#' is already written, so with m_bIgnoreErr it stays as the substitute;
-                    // otherwise error 2048 is thrown at the position after the bad char.
+                    // otherwise error 2048 is thrown at the bad char, one before nSrc.
                     if (!m_bIgnoreErr && bIllegal)
                     {
                         String _init_sAction = "ConvertUc2Utf8";
@@ -265,7 +265,7 @@ namespace SAP.I18N.Rscp4n
                         String sOutCp = Convert.ToString(getToCp());
                         throw ConvertCCCDataException.createErrorCToX(_init_sAction, sInCp, sOutCp,     //throws
                                                      2048,
-                                                     acIn, abOut, nSrc);
+                                                     acIn, abOut, nSrc - 1);
                     }
                     if (nSrc >= nInEndIndex)
                         break;

@@ -225,6 +225,9 @@ if(nCp<1114112){
 nCOutLength += 2;
 continue;
 }//End of the if
+// Above U+10FFFF the four bytes give one '#', as in ConvertArr.
+nCOutLength += 1;
+continue;
 }//End of the if
 }//End of the if
 }//End of the if

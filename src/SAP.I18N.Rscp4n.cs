@@ -692,21 +692,21 @@ namespace SAP.I18N.Rscp4n
 				{
 					from = Convert.ToString(getFromCp());
 					to = Convert.ToString(getToCp());
-					// Code 2048 marks an unmappable character; j is relative to nInBeginIndex and
-					// is passed as the failing position.
-					throw ConvertCCCDataException.createErrorCToX("ConvertSb2U", from, to, 2048, acIn, abOut, j);
+					// Code 2048 marks an unmappable character; its index ii is passed as the
+					// failing position.
+					throw ConvertCCCDataException.createErrorCToX("ConvertSb2U", from, to, 2048, acIn, abOut, ii);
 				}
 				// In ignore mode the replacement byte is stored and the loop carries on.
 				abOut[nOutBeginIndex + j] = c;
 			}
 			// The output that fits has already been written when code 32 is raised; oo is the
-			// count that was converted.
+			// count that was converted, so the first input not done is nInBeginIndex + oo.
 			if (inLen > oo)
 			{
 				string not = "ConvertSb2U";
 				from = Convert.ToString(getFromCp());
 				to = Convert.ToString(getToCp());
-				throw ConvertCCCDataException.createErrorCToX(not, from, to, 32, acIn, abOut, oo);
+				throw ConvertCCCDataException.createErrorCToX(not, from, to, 32, acIn, abOut, nInBeginIndex + oo);
 			}
 			return len;
 		}
@@ -1098,7 +1098,7 @@ namespace SAP.I18N.Rscp4n
 					string to;
 					from = Convert.ToString(getFromCp());
 					to = Convert.ToString(getToCp());
-					throw ConvertCCCDataException.createErrorXToC("ConvertUc2Sb", from, to, 2048, abIn, acOut, j);
+					throw ConvertCCCDataException.createErrorXToC("ConvertUc2Sb", from, to, 2048, abIn, acOut, ii);
 				}
 				acOut[jOut] = cOut;
 			}
@@ -1108,8 +1108,9 @@ namespace SAP.I18N.Rscp4n
 				string pri;
 				sost = Convert.ToString(getFromCp());
 				pri = Convert.ToString(getToCp());
-				// oo characters were written before this error.
-				throw ConvertCCCDataException.createErrorXToC("ConvertUc2Sb", sost, pri, 32, abIn, acOut, oo);
+				// oo characters were written before this error, so byte nInBeginIndex + oo is the
+				// first not done.
+				throw ConvertCCCDataException.createErrorXToC("ConvertUc2Sb", sost, pri, 32, abIn, acOut, nInBeginIndex + oo);
 			}
 			return len;
 		}
@@ -1625,7 +1626,7 @@ namespace SAP.I18N.Rscp4n
 				pri = Convert.ToString(getToCp());
 				outLength(acIn, nInBeginIndex, nInEndIndex);
 				// oo characters, that is oo*2 bytes, were written before this error.
-				throw ConvertCCCDataException.createErrorCToX("ConvertUc2BE", sost, pri, 32, acIn, abOut, oo);
+				throw ConvertCCCDataException.createErrorCToX("ConvertUc2BE", sost, pri, 32, acIn, abOut, nInBeginIndex + oo);
 			}
 			// Returns bytes, not characters.
 			return len * 2;

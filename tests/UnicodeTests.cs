@@ -40,6 +40,9 @@ namespace SAP.I18N.Rscp4n.Tests
             Assert.Equal("A#B", SAPEncoding.GetEncoding(4110, true).GetString(bad));
             ConvertCCCDataException e = Assert.Throws<ConvertCCCDataException>(() => encoding.GetString(bad));
             Assert.Equal(2048, e.GetError());
+
+            // A four-byte sequence above U+10FFFF is one '#', and the byte after it is still counted.
+            Assert.Equal("#A", SAPEncoding.GetEncoding(4110, true).GetString(new byte[] { 0xF4, 0x90, 0x80, 0x80, 0x41 }));
         }
 
         [Fact]
