@@ -57,10 +57,10 @@ namespace SAP.I18N.Rscp4n
             // first char not done.
             if (nInLen > nInDone)
             {
-                String _init_sAction = "ConvertUc2LE";
+                String sAction = "ConvertUc2LE";
                 String sInCp = Convert.ToString(getFromCp());
                 String sOutCp = Convert.ToString(getToCp());
-                throw ConvertCCCDataException.createErrorCToX(_init_sAction, sInCp, sOutCp,     //throws
+                throw ConvertCCCDataException.createErrorCToX(sAction, sInCp, sOutCp,     //throws
                                              32,
                                              acIn, abOut, nInBeginIndex + nInDone);
             }

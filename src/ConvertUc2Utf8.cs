@@ -260,10 +260,10 @@ namespace SAP.I18N.Rscp4n
                     // otherwise error 2048 is thrown at the bad char, one before nSrc.
                     if (!m_bIgnoreErr && bIllegal)
                     {
-                        String _init_sAction = "ConvertUc2Utf8";
+                        String sAction = "ConvertUc2Utf8";
                         String sInCp = Convert.ToString(getFromCp());
                         String sOutCp = Convert.ToString(getToCp());
-                        throw ConvertCCCDataException.createErrorCToX(_init_sAction, sInCp, sOutCp,     //throws
+                        throw ConvertCCCDataException.createErrorCToX(sAction, sInCp, sOutCp,     //throws
                                                      2048,
                                                      acIn, abOut, nSrc - 1);
                     }
@@ -273,10 +273,10 @@ namespace SAP.I18N.Rscp4n
                 // The loop only ends early when the output ran out.
                 if (nSrc < nInEndIndex)
                 {
-                    String _init_sAction = "ConvertUc2Utf8";
+                    String sAction = "ConvertUc2Utf8";
                     String sInCp = Convert.ToString(getFromCp());
                     String sOutCp = Convert.ToString(getToCp());
-                    throw ConvertCCCDataException.createErrorCToX(_init_sAction, sInCp, sOutCp,     //throws
+                    throw ConvertCCCDataException.createErrorCToX(sAction, sInCp, sOutCp,     //throws
                                                  32,
                                                  acIn, abOut, nSrc);
                 }

@@ -99,10 +99,10 @@ if(nCp<1114112){
 if(nCOutChangedIndex>nOutEndIndex)
 {
 nCInIndex -= 4;
-string strTor = "ConvertUtf82Uc";
+string strAction = "ConvertUtf82Uc";
 string strFrom = Convert.ToString(getFromCp());
 string strTo = Convert.ToString(getToCp());
-throw ConvertCCCDataException.createErrorXToC(strTor,strFrom,strTo,32,abIn,acOut,nCInIndex);
+throw ConvertCCCDataException.createErrorXToC(strAction,strFrom,strTo,32,abIn,acOut,nCInIndex);
 }
 // Example: U+1F600 leaves 0xF600, which gives 0xD83D and then 0xDE00.
 nCp -= 65536;
@@ -119,10 +119,10 @@ acOut[nCOutIndex] = '#';
 nCOutIndex += 1;
 nCOutChangedIndex += 1;
 if(!m_bIgnoreErr){
-string strTor = "ConvertUtf82Uc";
+string strAction = "ConvertUtf82Uc";
 string strFrom = Convert.ToString(getFromCp());
 string strTo = Convert.ToString(getToCp());
-throw ConvertCCCDataException.createErrorXToC(strTor,strFrom,strTo,2048,abIn,acOut,nCInIndex);
+throw ConvertCCCDataException.createErrorXToC(strAction,strFrom,strTo,2048,abIn,acOut,nCInIndex);
 }//End of the if
 continue;
 }//End of the if
@@ -139,19 +139,19 @@ nCOutIndex += 1;
 nCOutChangedIndex += 1;
 nCInIndex += 1;
 if(!m_bIgnoreErr){
-string strTor = "ConvertUtf82Uc";
+string strAction = "ConvertUtf82Uc";
 string strFrom = Convert.ToString(getFromCp());
 string strTo = Convert.ToString(getToCp());
-throw ConvertCCCDataException.createErrorXToC(strTor,strFrom,strTo,2048,abIn,acOut,nCInIndex);
+throw ConvertCCCDataException.createErrorXToC(strAction,strFrom,strTo,2048,abIn,acOut,nCInIndex);
 }//End of the if
 }while(nCInIndex<nInEndIndex);
 // The output filled up before the input ran out.
 if(nCInIndex<nInEndIndex)
 {
-string strTor = "ConvertUtf82Uc";
+string strAction = "ConvertUtf82Uc";
 string strFrom = Convert.ToString(getFromCp());
 string strTo = Convert.ToString(getToCp());
-throw ConvertCCCDataException.createErrorXToC(strTor,strFrom,strTo,32,abIn,acOut,nCInIndex);
+throw ConvertCCCDataException.createErrorXToC(strAction,strFrom,strTo,32,abIn,acOut,nCInIndex);
 }//End of the if
 }//End of the if
 return nCOutIndex-nOutBeginIndex;

@@ -91,11 +91,8 @@ namespace SAP.I18N.Rscp4n
 		/// <returns>the built exception text</returns>
 		protected static string initText(string sAction, string sInCp, string sOutCp, string sAddInfo)
 		{
-			string sTmp;
-			string COULD_NOT_BE_CONVERTED_FROM = " failed. InCp: ";
-			sTmp = " OutCp: ";
 			// sAddInfo is appended directly, with no separator in front of it.
-			return (sAction + COULD_NOT_BE_CONVERTED_FROM + sInCp + sTmp + sOutCp + sAddInfo);
+			return sAction + " failed. InCp: " + sInCp + " OutCp: " + sOutCp + sAddInfo;
 		}
 	}
 	/// <summary>
@@ -333,28 +330,27 @@ namespace SAP.I18N.Rscp4n
 		/// <returns>the built exception text</returns>
 		public static string init(string sAction, string sFailedAtText, string acInCp, string acOutCp, int nRet, string sInData, string sOutData, int nInDone)
 		{
-			string sTmp, sInCpTxt, sOutCpTxt;
+			string sText, sInCpTxt, sOutCpTxt;
 			sInCpTxt = ConvertSimpleBase.getCpDisplayText(acInCp);
 			sOutCpTxt = ConvertSimpleBase.getCpDisplayText(acOutCp);
-			string sCP = sInData + " from " + sInCpTxt;
-			sTmp = "Conversion of ";
-			sTmp += sCP;
-			sTmp += " into ";
-			sTmp += sOutCpTxt;
-			sTmp += " failed at ";
-			sTmp += sFailedAtText;
-			sTmp += ".\nTechnical Information: ";
-			sTmp += sAction;
-			string TMP = "In data: ";
+			sText = "Conversion of ";
+			sText += sInData + " from " + sInCpTxt;
+			sText += " into ";
+			sText += sOutCpTxt;
+			sText += " failed at ";
+			sText += sFailedAtText;
+			sText += ".\nTechnical Information: ";
+			sText += sAction;
+			string sAddInfo = "In data: ";
 
-			TMP += sInData;
-			TMP += " processed ";
-			TMP += (nInDone);
-			TMP += "\nOut data: ";
-			TMP += sOutData;
+			sAddInfo += sInData;
+			sAddInfo += " processed ";
+			sAddInfo += (nInDone);
+			sAddInfo += "\nOut data: ";
+			sAddInfo += sOutData;
 			// The finished text has the form "Conversion of ... failed at character x. ... failed.
 			// InCp: ... OutCp: ...In data: ...".
-			return ConvertCCCException.initText(sTmp, sInCpTxt, sOutCpTxt, TMP);
+			return ConvertCCCException.initText(sText, sInCpTxt, sOutCpTxt, sAddInfo);
 		}
 	}
 	/// <summary>
@@ -703,10 +699,10 @@ namespace SAP.I18N.Rscp4n
 			// count that was converted, so the first input not done is nInBeginIndex + oo.
 			if (inLen > oo)
 			{
-				string not = "ConvertSb2U";
+				string sAction = "ConvertSb2U";
 				from = Convert.ToString(getFromCp());
 				to = Convert.ToString(getToCp());
-				throw ConvertCCCDataException.createErrorCToX(not, from, to, 32, acIn, abOut, nInBeginIndex + oo);
+				throw ConvertCCCDataException.createErrorCToX(sAction, from, to, 32, acIn, abOut, nInBeginIndex + oo);
 			}
 			return len;
 		}
@@ -843,8 +839,8 @@ namespace SAP.I18N.Rscp4n
 					// cpNext % 1024 is the low surrogate's offset. For example, block 3 with low
 					// surrogate 0xDC05 gives index 3*1024 + 5 = 3077.
 					int val = m_anUc2ValueTab[cp] * 1024;
-					int heNmp = cpNext % 1024;
-					int val2 = m_anUc2DbTab[heNmp + val];
+					int lowOffset = cpNext % 1024;
+					int val2 = m_anUc2DbTab[lowOffset + val];
 					if (val2 < 256)
 					{
 						if (jOut >= nOutEndIndex)
@@ -932,11 +928,11 @@ namespace SAP.I18N.Rscp4n
 			// not converted.
 			if (bOutTooSmall && i < nInEndIndex)
 			{
-				string onm;
-				string iny;
-				onm = Convert.ToString(getFromCp());
-				iny = Convert.ToString(getToCp());
-				throw ConvertCCCDataException.createErrorCToX("ConvertUc2Db", onm, iny, 32, acIn, abOut, i);
+				string from;
+				string to;
+				from = Convert.ToString(getFromCp());
+				to = Convert.ToString(getToCp());
+				throw ConvertCCCDataException.createErrorCToX("ConvertUc2Db", from, to, 32, acIn, abOut, i);
 			}
 			// Returns the number of bytes written, which may be up to twice the number of input
 			// characters.
@@ -1104,13 +1100,13 @@ namespace SAP.I18N.Rscp4n
 			}
 			if (inLen > oo)
 			{
-				string sost;
-				string pri;
-				sost = Convert.ToString(getFromCp());
-				pri = Convert.ToString(getToCp());
+				string from;
+				string to;
+				from = Convert.ToString(getFromCp());
+				to = Convert.ToString(getToCp());
 				// oo characters were written before this error, so byte nInBeginIndex + oo is the
 				// first not done.
-				throw ConvertCCCDataException.createErrorXToC("ConvertUc2Sb", sost, pri, 32, abIn, acOut, nInBeginIndex + oo);
+				throw ConvertCCCDataException.createErrorXToC("ConvertUc2Sb", from, to, 32, abIn, acOut, nInBeginIndex + oo);
 			}
 			return len;
 		}
@@ -1606,12 +1602,12 @@ namespace SAP.I18N.Rscp4n
 				i = j + nInBeginIndex;
 				c = acIn[i];
 				// The high byte is written first, e.g. 'A' (0x0041) becomes 0x00, 0x41.
-				int firsy = c >> 8;
-				firsy &= 0xff;
-				int seconfd = c;
-				seconfd &= 0xff;
-				byte o1 = (byte) firsy;
-				byte o2 = (byte) seconfd;
+				int high = c >> 8;
+				high &= 0xff;
+				int low = c;
+				low &= 0xff;
+				byte o1 = (byte) high;
+				byte o2 = (byte) low;
 				jOut = nOutBeginIndex + j * 2;
 
 
@@ -1620,13 +1616,13 @@ namespace SAP.I18N.Rscp4n
 			}
 			if (inLen > oo)
 			{
-				string sost;
-				string pri;
-				sost = Convert.ToString(getFromCp());
-				pri = Convert.ToString(getToCp());
+				string from;
+				string to;
+				from = Convert.ToString(getFromCp());
+				to = Convert.ToString(getToCp());
 				outLength(acIn, nInBeginIndex, nInEndIndex);
 				// oo characters, that is oo*2 bytes, were written before this error.
-				throw ConvertCCCDataException.createErrorCToX("ConvertUc2BE", sost, pri, 32, acIn, abOut, nInBeginIndex + oo);
+				throw ConvertCCCDataException.createErrorCToX("ConvertUc2BE", from, to, 32, acIn, abOut, nInBeginIndex + oo);
 			}
 			// Returns bytes, not characters.
 			return len * 2;
