@@ -25,7 +25,7 @@ namespace SAP.I18N.Rscp4n
             if (nInBeginIndex < nInEndIndex)
             {
                 // Always one ahead of nSrc, so it indexes the char after the current one.
-                int nOutDummyLen = nInBeginIndex + 1;
+                int nSrcNext = nInBeginIndex + 1;
                 while (true)
                 {
                     int uRead = acIn[nSrc];
@@ -33,13 +33,13 @@ namespace SAP.I18N.Rscp4n
                     if (uRead < 0x80) //1byte data
                     {
                         nSrc++;
-                        nOutDummyLen++;
+                        nSrcNext++;
                         nTarg++;
                     }
                     else if (uRead < 0x800)
                     {
                         nSrc++;
-                        nOutDummyLen++;
+                        nSrcNext++;
                         nTarg += 2; //2byte data
                     }
                     else
@@ -49,7 +49,7 @@ namespace SAP.I18N.Rscp4n
                             if (0xdbff < uRead)
                             {       //Low surrogate
                                 nSrc++;
-                                nOutDummyLen++;
+                                nSrcNext++;
                                 nTarg++;       //ILLEGAL_CHAR_FOUND
                             }
                             else
@@ -60,17 +60,17 @@ namespace SAP.I18N.Rscp4n
                                     nTarg++;
                                     break;
                                 }
-                                char lowSurrogate = acIn[nOutDummyLen];
+                                char lowSurrogate = acIn[nSrcNext];
                                 if (lowSurrogate >= 0xdc00 && lowSurrogate <= 0xdfff)
                                 {
                                     nSrc += 2;
-                                    nOutDummyLen += 2;
+                                    nSrcNext += 2;
                                     nTarg += 4;
                                 }
                                 else
                                 {
                                     nSrc++;
-                                    nOutDummyLen++;
+                                    nSrcNext++;
                                     nTarg++;
                                 }
                             }
@@ -78,7 +78,7 @@ namespace SAP.I18N.Rscp4n
                         else
                         {
                             nSrc++;
-                            nOutDummyLen++;
+                            nSrcNext++;
                             nTarg += 3;
                         }
                     }
@@ -101,10 +101,10 @@ namespace SAP.I18N.Rscp4n
             {
                 // Look-ahead end positions for 3-, 4- and 2-byte sequences; each moves in step
                 // with nTarg, so a multibyte char is written only if all its bytes fit.
-                int nTarg2 = nOutBeginIndex + 3;
-                int nOutDummyLen = nInBeginIndex + 1;
-                int nOutDumEnd = nOutBeginIndex + 4;
-                int nOutEnd = nOutBeginIndex + 2;
+                int nTargEnd3 = nOutBeginIndex + 3;
+                int nSrcNext = nInBeginIndex + 1;
+                int nTargEnd4 = nOutBeginIndex + 4;
+                int nTargEnd2 = nOutBeginIndex + 2;
                 while (true)
                 {
                     // A full output stops the loop before reading; the check after the loop then
@@ -117,17 +117,17 @@ namespace SAP.I18N.Rscp4n
                     if (wRead < 0x80)
                     {       //0x00000000..0x0000007F
                         abOut[nTarg++] = (byte)(uRead);
-                        nOutEnd++;
-                        nTarg2++;
-                        nOutDumEnd++;
+                        nTargEnd2++;
+                        nTargEnd3++;
+                        nTargEnd4++;
                         nSrc++;
-                        nOutDummyLen++;
+                        nSrcNext++;
                     }
                     else if (wRead < 0x800)
                     {     //0x00000080..0x000007FF:
                         // Two bytes needed; breaking here leaves nSrc at this char for the
                         // overflow error.
-                        if (nOutEnd > nOutEndIndex)
+                        if (nTargEnd2 > nOutEndIndex)
                         {
                             break;
                         }
@@ -135,17 +135,17 @@ namespace SAP.I18N.Rscp4n
                         abOut[nTarg] = (byte)((byte)(uRead >> 6) | 192);
 
                         nTarg++;
-                        nOutEnd++;
-                        nTarg2++;
-                        nOutDumEnd++;
+                        nTargEnd2++;
+                        nTargEnd3++;
+                        nTargEnd4++;
                         abOut[nTarg] = (byte)((acIn[nSrc] & 63) | 128);
 
                         nTarg++;
-                        nOutEnd++;
-                        nTarg2++;
-                        nOutDumEnd++;
+                        nTargEnd2++;
+                        nTargEnd3++;
+                        nTargEnd4++;
                         nSrc++;
-                        nOutDummyLen++;
+                        nSrcNext++;
                     }
                     else if (wRead >= 0xd800 && wRead <= 0xdfff)
                     {
@@ -153,29 +153,29 @@ namespace SAP.I18N.Rscp4n
                         if (wRead > 0xdbff)
                         {
                             abOut[nTarg++] = 0x23;
-                            nOutEnd++;
-                            nTarg2++;
-                            nOutDumEnd++;
+                            nTargEnd2++;
+                            nTargEnd3++;
+                            nTargEnd4++;
                             nSrc++;
-                            nOutDummyLen++;
+                            nSrcNext++;
                             bIllegal = true;
                         }
                         else if (nSrc == nInEndIndex - 1)
                         {
                             abOut[nTarg++] = 0x23;
-                            nOutEnd++;
-                            nTarg2++;
-                            nOutDumEnd++;
+                            nTargEnd2++;
+                            nTargEnd3++;
+                            nTargEnd4++;
                             nSrc++;
-                            nOutDummyLen++;
+                            nSrcNext++;
                             bIllegal = true;
                         }
                         else
                         {
-                            char ch2 = acIn[nOutDummyLen];
+                            char ch2 = acIn[nSrcNext];
                             if (ch2 >= 0xdc00 && ch2 <= 0xdfff)
                             {
-                                if (nOutDumEnd > nOutEndIndex)
+                                if (nTargEnd4 > nOutEndIndex)
                                 {
                                     break;
                                 }
@@ -187,40 +187,40 @@ namespace SAP.I18N.Rscp4n
                                     abOut[nTarg] = (byte)(wRead >> 18 | 240);
 
                                     nTarg++;
-                                    nOutEnd++;
-                                    nTarg2++;
-                                    nOutDumEnd++;
+                                    nTargEnd2++;
+                                    nTargEnd3++;
+                                    nTargEnd4++;
 
                                     abOut[nTarg] = (byte)(wRead >> 12 & 63 | 128);
                                     nTarg++;
-                                    nOutEnd++;
-                                    nTarg2++;
-                                    nOutDumEnd++;
+                                    nTargEnd2++;
+                                    nTargEnd3++;
+                                    nTargEnd4++;
 
                                     abOut[nTarg] = (byte)(wRead >> 6 & 63 | 128);
                                     nTarg++;
-                                    nOutEnd++;
-                                    nTarg2++;
-                                    nOutDumEnd++;
+                                    nTargEnd2++;
+                                    nTargEnd3++;
+                                    nTargEnd4++;
 
                                     abOut[nTarg] = (byte)(wRead & 63 | 128);
                                     nTarg++;
-                                    nOutEnd++;
-                                    nTarg2++;
-                                    nOutDumEnd++;
+                                    nTargEnd2++;
+                                    nTargEnd3++;
+                                    nTargEnd4++;
                                     nSrc += 2;
-                                    nOutDummyLen += 2;
+                                    nSrcNext += 2;
                                 }
                             }
                             else
                             {
                                 abOut[nTarg] = 0x23;
                                 nTarg++;
-                                nOutEnd++;
-                                nTarg2++;
-                                nOutDumEnd++;
+                                nTargEnd2++;
+                                nTargEnd3++;
+                                nTargEnd4++;
                                 nSrc++;
-                                nOutDummyLen++;
+                                nSrcNext++;
                                 bIllegal = true;
                             }
                         }
@@ -228,7 +228,7 @@ namespace SAP.I18N.Rscp4n
                     else
                     {
                         // Three bytes are needed, e.g. U+20AC gives E2 82 AC.
-                        if (nTarg2 > nOutEndIndex)
+                        if (nTargEnd3 > nOutEndIndex)
                         {
                             break;
                         }
@@ -237,23 +237,23 @@ namespace SAP.I18N.Rscp4n
                             abOut[nTarg] = (byte)((byte)(uRead >> 12) | 224);
 
                             nTarg = nTarg + 1;
-                            nOutEnd = nOutEnd + 1;
-                            nTarg2 = nTarg2 + 1;
-                            nOutDumEnd = nOutDumEnd + 1;
+                            nTargEnd2 = nTargEnd2 + 1;
+                            nTargEnd3 = nTargEnd3 + 1;
+                            nTargEnd4 = nTargEnd4 + 1;
 
                             abOut[nTarg] = (byte)((byte)(acIn[nSrc] >> 6) & 63 | 128);
                             nTarg = nTarg + 1;
-                            nOutEnd = nOutEnd + 1;
-                            nTarg2 = nTarg2 + 1;
-                            nOutDumEnd = nOutDumEnd + 1;
+                            nTargEnd2 = nTargEnd2 + 1;
+                            nTargEnd3 = nTargEnd3 + 1;
+                            nTargEnd4 = nTargEnd4 + 1;
 
                             abOut[nTarg] = (byte)((acIn[nSrc] & 63) | 128);
                             nTarg = nTarg + 1;
-                            nOutEnd = nOutEnd + 1;
-                            nTarg2 = nTarg2 + 1;
-                            nOutDumEnd = nOutDumEnd + 1;
+                            nTargEnd2 = nTargEnd2 + 1;
+                            nTargEnd3 = nTargEnd3 + 1;
+                            nTargEnd4 = nTargEnd4 + 1;
                             nSrc = nSrc + 1;
-                            nOutDummyLen = nOutDummyLen + 1;
+                            nSrcNext = nSrcNext + 1;
                         }
                     }
                     // The '#' is already written, so with m_bIgnoreErr it stays as the substitute;

@@ -16,7 +16,7 @@ if(nInBeginIndex<nInEndIndex)
 {
 // Always two ahead of nCOutIndex, so exceeding nOutEndIndex means there is no room left for a
 // surrogate pair.
-int nCOutChangedIndex = nOutBeginIndex+2;
+int nCOutPairEndIndex = nOutBeginIndex+2;
 do{
 if(nCOutIndex>=nOutEndIndex)
 break;
@@ -24,7 +24,7 @@ byte byIn = abIn[nCInIndex];
 if(byIn<128){
 acOut[nCOutIndex] = (char)byIn;
 nCOutIndex += 1;
-nCOutChangedIndex += 1;
+nCOutPairEndIndex += 1;
 nCInIndex += 1;
 continue;
 }
@@ -48,7 +48,7 @@ break;
 // Example: C3 A9 gives 0xC0|0x29, which is U+00E9.
 acOut[nCOutIndex] = (char)(((byIn<<6)&1984)|(byNext2&63));
 nCOutIndex += 1;
-nCOutChangedIndex += 1;
+nCOutPairEndIndex += 1;
 nCInIndex = nNextInIndex;
 continue;
 }
@@ -67,7 +67,7 @@ if((byNext3&192)!=128)
 break;
 acOut[nCOutIndex] = (char)(((byNext2<<6)&4032)|((byIn<<12)&61440)|(byNext3&63));
 nCOutIndex += 1;
-nCOutChangedIndex += 1;
+nCOutPairEndIndex += 1;
 nCInIndex = nNextInIndex;
 continue;
 }
@@ -90,13 +90,13 @@ nCInIndex = nNextInIndex;
 if(nCp<65536){
 acOut[nCOutIndex] = (char)nCp;
 nCOutIndex += 1;
-nCOutChangedIndex += 1;
+nCOutPairEndIndex += 1;
 continue;
 }//End of the if
 if(nCp<1114112){
 // Fewer than two output slots remain, so step back to the lead byte and the error points at the
 // unconverted sequence.
-if(nCOutChangedIndex>nOutEndIndex)
+if(nCOutPairEndIndex>nOutEndIndex)
 {
 nCInIndex -= 4;
 string strAction = "ConvertUtf82Uc";
@@ -108,16 +108,16 @@ throw ConvertCCCDataException.createErrorXToC(strAction,strFrom,strTo,32,abIn,ac
 nCp -= 65536;
 acOut[nCOutIndex] = (char)(((nCp>>10)&1023)|55296);
 nCOutIndex += 1;
-nCOutChangedIndex += 1;
+nCOutPairEndIndex += 1;
 acOut[nCOutIndex] = (char)((nCp&1023)|56320);
 nCOutIndex += 1;
-nCOutChangedIndex += 1;
+nCOutPairEndIndex += 1;
 continue;
 }//End of the if
 // Above U+10FFFF all four bytes are already consumed and one '#' stands for them.
 acOut[nCOutIndex] = '#';
 nCOutIndex += 1;
-nCOutChangedIndex += 1;
+nCOutPairEndIndex += 1;
 if(!m_bIgnoreErr){
 string strAction = "ConvertUtf82Uc";
 string strFrom = Convert.ToString(getFromCp());
@@ -136,7 +136,7 @@ break;
 // before any error is raised.
 acOut[nCOutIndex] = '#';
 nCOutIndex += 1;
-nCOutChangedIndex += 1;
+nCOutPairEndIndex += 1;
 nCInIndex += 1;
 if(!m_bIgnoreErr){
 string strAction = "ConvertUtf82Uc";

@@ -812,16 +812,16 @@ namespace SAP.I18N.Rscp4n
 					}
 					else
 					{
-						byte dbValSecond;
+						byte dbValHigh;
 						byte dbVal;
-						dbValSecond = (byte)(val >> 8);
+						dbValHigh = (byte)(val >> 8);
 						dbVal = (byte) val;
 						if (j >= nOutEndIndex)
 						{
 							bOutTooSmall = true;
 							break;
 						}
-						abOut[jOut] = dbValSecond;
+						abOut[jOut] = dbValHigh;
 						abOut[j] = dbVal;
 						jOut += 2;
 						j += 2;
@@ -857,16 +857,16 @@ namespace SAP.I18N.Rscp4n
 					}
 					else
 					{
-						byte dbValSecond;
+						byte dbValHigh;
 						byte dbVal;
-						dbValSecond = (byte)(val2 >> 8);
+						dbValHigh = (byte)(val2 >> 8);
 						dbVal = (byte) val2;
 						if (j >= nOutEndIndex)
 						{
 							bOutTooSmall = true;
 							break;
 						}
-						abOut[jOut] = dbValSecond;
+						abOut[jOut] = dbValHigh;
 						abOut[j] = dbVal;
 						jOut += 2;
 						j += 2;
@@ -1320,13 +1320,13 @@ namespace SAP.I18N.Rscp4n
 		{
 			// Returns null when the table is not loaded. The converter shares the array rather
 			// than copying it.
-			ConvertUc2Sb ptr = null;
+			ConvertUc2Sb converter = null;
 			if (isTabLoaded())
 			{
 
-				ptr = new ConvertUc2Sb(getCodepage(), bIgnoreErr, m_abUc2SbTab);
+				converter = new ConvertUc2Sb(getCodepage(), bIgnoreErr, m_abUc2SbTab);
 			}
-			return ptr;
+			return converter;
 		}
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
@@ -1387,13 +1387,13 @@ namespace SAP.I18N.Rscp4n
 		{
 			// Returns null when the tables are not loaded. Both arrays are shared with the
 			// converter.
-			ConvertUc2Db ptr = null;
+			ConvertUc2Db converter = null;
 			if (isTabLoaded())
 			{
 
-				ptr = new ConvertUc2Db(getCodepage(), bIgnoreErr, m_anUc2ValueTab, m_anUc2DbTab);
+				converter = new ConvertUc2Db(getCodepage(), bIgnoreErr, m_anUc2ValueTab, m_anUc2DbTab);
 			}
-			return ptr;
+			return converter;
 		}
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
@@ -1452,13 +1452,13 @@ namespace SAP.I18N.Rscp4n
 		internal override ConvertSimpleBase createConverter([MarshalAs(UnmanagedType.U1)] bool bIgnoreErr)
 		{
 			// Returns null when the table is not loaded.
-			ConvertSb2Uc ptr = null;
+			ConvertSb2Uc converter = null;
 			if (isTabLoaded())
 			{
 
-				ptr = new ConvertSb2Uc(getCodepage(), bIgnoreErr, m_acSb2UcTab);
+				converter = new ConvertSb2Uc(getCodepage(), bIgnoreErr, m_acSb2UcTab);
 			}
-			return ptr;
+			return converter;
 		}
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
@@ -1537,14 +1537,14 @@ namespace SAP.I18N.Rscp4n
 		}
 		internal override ConvertSimpleBase createConverter([MarshalAs(UnmanagedType.U1)] bool bIgnoreErr)
 		{
-			ConvertDb2Uc ptr = null;
+			ConvertDb2Uc converter = null;
 			if (isTabLoaded())
 			{
 
 				// Returns null until the tables are loaded; callers must check for null.
-				ptr = new ConvertDb2Uc(getCodepage(), bIgnoreErr, m_abLeadByte2LengthTab, m_acLeadByte2ValueTab, m_pnDb2UcTab, m_acBrokenDb2UcTab);
+				converter = new ConvertDb2Uc(getCodepage(), bIgnoreErr, m_abLeadByte2LengthTab, m_acLeadByte2ValueTab, m_pnDb2UcTab, m_acBrokenDb2UcTab);
 			}
-			return ptr;
+			return converter;
 		}
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{

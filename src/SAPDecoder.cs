@@ -28,37 +28,37 @@ namespace SAP.I18N.Rscp4n
 		/// </summary>
 		public char[] GetChars(byte[] bytes, int byteIndex, int byteCount)
 		{
-			int num = 0;
+			int charCount = 0;
 			// An empty input skips outLength and yields a zero-length array; a null input throws
 			// here, before the later null check is reached.
 			if (bytes.Length > 0)
 			{
-				num = this.converter.outLength(bytes, byteIndex, byteIndex + byteCount);
+				charCount = this.converter.outLength(bytes, byteIndex, byteIndex + byteCount);
 			}
-			char[] array = new char[num];
+			char[] chars = new char[charCount];
 			// ConvertArr still runs for a zero-length result; its output limit is the whole array
 			// length.
-			if (bytes != null && array != null)
+			if (bytes != null && chars != null)
 			{
-				this.converter.ConvertArr(bytes, byteIndex, byteIndex + byteCount, array, 0, array.Length);
+				this.converter.ConvertArr(bytes, byteIndex, byteIndex + byteCount, chars, 0, chars.Length);
 			}
-			return array;
+			return chars;
 		}
 
 		public char[] GetChars(byte[] bytes)
 		{
 			int length = bytes.Length;
-			int num = 0;
+			int charCount = 0;
 			if (length > 0)
 			{
-				num = this.converter.outLength(bytes, 0, length);
+				charCount = this.converter.outLength(bytes, 0, length);
 			}
-			char[] array = new char[num];
-			if (bytes != null && array != null)
+			char[] chars = new char[charCount];
+			if (bytes != null && chars != null)
 			{
-				this.converter.ConvertArr(bytes, 0, length, array, 0, array.Length);
+				this.converter.ConvertArr(bytes, 0, length, chars, 0, chars.Length);
 			}
-			return array;
+			return chars;
 		}
 
 		public int GetChars(byte[] bytes, int byteIndex, int byteCount, char[] chars, int charIndex)

@@ -22,29 +22,29 @@ namespace SAP.I18N.Rscp4n
 
 		public byte[] GetBytes(char[] chars, int charIndex, int charCount)
 		{
-			int num = 0;
+			int byteCount = 0;
 			if (chars.Length > 0)
 			{
 				// The end argument is charIndex + charCount, an exclusive end index; the buffer is
 				// sized from that computed length.
-				num = this.converter.outLength(chars, charIndex, charIndex + charCount);
+				byteCount = this.converter.outLength(chars, charIndex, charIndex + charCount);
 			}
-			byte[] array = new byte[num];
-			this.GetBytes(chars, charIndex, charCount, array, 0);
-			return array;
+			byte[] bytes = new byte[byteCount];
+			this.GetBytes(chars, charIndex, charCount, bytes, 0);
+			return bytes;
 		}
 
 		public byte[] GetBytes(char[] chars)
 		{
 			int length = chars.Length;
-			int num = 0;
+			int byteCount = 0;
 			if (length > 0)
 			{
-				num = this.converter.outLength(chars, 0, length);
+				byteCount = this.converter.outLength(chars, 0, length);
 			}
-			byte[] array = new byte[num];
-			this.GetBytes(chars, 0, length, array, 0);
-			return array;
+			byte[] bytes = new byte[byteCount];
+			this.GetBytes(chars, 0, length, bytes, 0);
+			return bytes;
 		}
 
 		public int GetBytes(char[] chars, int charIndex, int charCount, byte[] bytes, int byteIndex)
@@ -54,12 +54,12 @@ namespace SAP.I18N.Rscp4n
 			// input gives a zero-length buffer, both checks agree.
 			if (chars.Length > 0)
 			{
-				int num = bytes.Length;
-				if (num > 0)
+				int byteLimit = bytes.Length;
+				if (byteLimit > 0)
 				{
 					// The output limit is the full array length, not the space remaining after
 					// byteIndex.
-					result = this.converter.ConvertArr(chars, charIndex, charIndex + charCount, bytes, byteIndex, num);
+					result = this.converter.ConvertArr(chars, charIndex, charIndex + charCount, bytes, byteIndex, byteLimit);
 				}
 			}
 			return result;
@@ -71,9 +71,9 @@ namespace SAP.I18N.Rscp4n
 		/// </summary>
 		public unsafe int GetBytes(char* chars, int charCount, byte* bytes, int byteCount)
 		{
-			byte[] array = new byte[byteCount];
-			int result = this.GetBytes(new ReadOnlySpan<char>(chars, charCount).ToArray(), 0, charCount, array, 0);
-			new ReadOnlySpan<byte>(array, 0, result).CopyTo(new Span<byte>(bytes, byteCount));
+			byte[] buffer = new byte[byteCount];
+			int result = this.GetBytes(new ReadOnlySpan<char>(chars, charCount).ToArray(), 0, charCount, buffer, 0);
+			new ReadOnlySpan<byte>(buffer, 0, result).CopyTo(new Span<byte>(bytes, byteCount));
 			return result;
 		}
 

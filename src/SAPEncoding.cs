@@ -43,11 +43,11 @@ namespace SAP.I18N.Rscp4n
 		/// Encoder and decoder are built once per instance for the same code page and error mode,
 		/// so one SAPEncoding holds both converter pairs.
 		/// </summary>
-		private SAPEncoding(int encoding, bool ignoreErr)
+		private SAPEncoding(int codepage, bool ignoreErr)
 		{
-			this.codepage = encoding;
-			this.encoder = new SAPEncoder(encoding, ignoreErr);
-			this.decoder = new SAPDecoder(encoding, ignoreErr);
+			this.codepage = codepage;
+			this.encoder = new SAPEncoder(codepage, ignoreErr);
+			this.decoder = new SAPDecoder(codepage, ignoreErr);
 		}
 
 		public SAPEncoder GetSAPEncoder()
