@@ -132,7 +132,7 @@ namespace SAP.I18N.Rscp4n
                             break;
                         }
                         // E.g. U+00E9 gives 0xC3 0xA9.
-                        abOut[nTarg] = (byte)((byte)(uRead >> 6) | 192);
+                        abOut[nTarg] = (byte)(uRead >> 6 | 192);
 
                         nTarg++;
                         nTargEnd2++;
@@ -234,14 +234,14 @@ namespace SAP.I18N.Rscp4n
                         }
                         else
                         {
-                            abOut[nTarg] = (byte)((byte)(uRead >> 12) | 224);
+                            abOut[nTarg] = (byte)(uRead >> 12 | 224);
 
                             nTarg = nTarg + 1;
                             nTargEnd2 = nTargEnd2 + 1;
                             nTargEnd3 = nTargEnd3 + 1;
                             nTargEnd4 = nTargEnd4 + 1;
 
-                            abOut[nTarg] = (byte)((byte)(acIn[nSrc] >> 6) & 63 | 128);
+                            abOut[nTarg] = (byte)(acIn[nSrc] >> 6 & 63 | 128);
                             nTarg = nTarg + 1;
                             nTargEnd2 = nTargEnd2 + 1;
                             nTargEnd3 = nTargEnd3 + 1;

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using SAP.I18N.Rscp4n;
 namespace SAP.I18N.Rscp4n{
 public class ConvertUtf82Uc : ConvertXToC{
 [return: MarshalAs(UnmanagedType.U1)]

@@ -20,16 +20,16 @@ namespace SAP.I18N.Rscp4n
 				}
 				else
 				{
-					// Only shortcut types 1 and 2 get a cached object; for any other type nothing
+					// Only the SB2UC and DB2UC types get a cached object; for any other type nothing
 					// is stored, so the probe converter is built again on every call for that code
 					// page.
-					int shortcutType = (int)new ConvertXToC(sCp, true).GetShortcutType();
-					if (shortcutType == 1)
+					rscpShortCutType_t shortcutType = new ConvertXToC(sCp, true).GetShortcutType();
+					if (shortcutType == rscpShortCutType_t.RSCP_SB2UC)
 					{
 						ms_aShortcuts[sCp] = new ShortcutSb2Uc(sCp);
 						result = ms_aShortcuts[sCp];
 					}
-					else if (shortcutType == 2)
+					else if (shortcutType == rscpShortCutType_t.RSCP_DB2UC)
 					{
 						ms_aShortcuts[sCp] = new ShortcutDb2Uc(sCp);
 						result = ms_aShortcuts[sCp];

@@ -650,17 +650,14 @@ namespace SAP.I18N.Rscp4n
 			// raised.
 			int inLen = nInEndIndex - nInBeginIndex;
 			oo = nOutEndIndex - nOutBeginIndex;
-			int tmplen;
 			if (inLen > oo)
 			{
-				tmplen = oo;
+				len = oo;
 			}
 			else
 			{
-				tmplen = inLen;
+				len = inLen;
 			}
-			;
-			len = tmplen;
 
 			string from;
 			string to;
@@ -1066,17 +1063,14 @@ namespace SAP.I18N.Rscp4n
 			byte c;
 			int inLen = nInEndIndex - nInBeginIndex;
 			oo = nOutEndIndex - nOutBeginIndex;
-			int tmplen;
 			if (inLen > oo)
 			{
-				tmplen = oo;
+				len = oo;
 			}
 			else
 			{
-				tmplen = inLen;
+				len = inLen;
 			}
-			;
-			len = tmplen;
 			char cOut;
 			for (j = 0; j < len; ++j)
 			{
@@ -1586,17 +1580,14 @@ namespace SAP.I18N.Rscp4n
 			// Each character takes two output bytes, so oo counts whole characters. An odd byte
 			// count leaves the last byte unused.
 			oo = (nOutEndIndex - nOutBeginIndex) / 2;
-			int tmplen;
 			if (inLen > oo)
 			{
-				tmplen = oo;
+				len = oo;
 			}
 			else
 			{
-				tmplen = inLen;
+				len = inLen;
 			}
-			;
-			len = tmplen;
 			for (j = 0; j < len; ++j)
 			{
 				i = j + nInBeginIndex;

@@ -11,11 +11,7 @@ namespace SAP.I18N.Rscp4n
 		/// </summary>
 		private void DisposeConverter()
 		{
-			IDisposable disposable = this.converter;
-			if (disposable != null)
-			{
-				disposable.Dispose();
-			}
+			this.converter?.Dispose();
 		}
 
 		public SAPDecoder(int fromCP, bool ignoreErr)

@@ -8,11 +8,7 @@ namespace SAP.I18N.Rscp4n
 
 		private void DisposeConverter()
 		{
-			IDisposable disposable = this.converter;
-			if (disposable != null)
-			{
-				disposable.Dispose();
-			}
+			this.converter?.Dispose();
 		}
 
 		public SAPEncoder(int toCP, bool ignoreErr)
